@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -351,6 +352,40 @@ public partial class MainWindow : Window
         // Clearing this makes RequestCancel fall back to the token.
         backend = null;
         return result;
+    }
+
+    /// <summary>
+    /// The backend rewrites its state file whole at each step. While a cancel is pending, the
+    /// labels RequestCancel set stay.
+    /// </summary>
+    void UpdateProgress()
+    {
+        string text;
+        try
+        {
+            using var reader = new StreamReader(new FileStream(stateFile!, FileMode.Open,
+                FileAccess.Read, FileShare.ReadWrite | FileShare.Delete));
+            text = reader.ReadToEnd();
+        }
+        // Not written yet, or being written: the next poll reads it.
+        catch (IOException)
+        {
+            return;
+        }
+
+        foreach (var line in text.Split('\n'))
+        {
+            var pair = line.TrimEnd('\r').Split('=', 2);
+            if (pair.Length < 2) continue;
+            if (pair[0] == "Stage" && !cancelling) StageLabel.Text = pair[1];
+            else if (pair[0] == "Detail" && !cancelling) DetailLabel.Text = pair[1];
+            else if (pair[0] == "Percent" && double.TryParse(pair[1], NumberStyles.Float,
+                         CultureInfo.InvariantCulture, out var percent))
+            {
+                Progress.IsIndeterminate = false;
+                Progress.Value = Math.Max(Progress.Value, percent);
+            }
+        }
     }
 
     /// <summary>
