@@ -184,7 +184,7 @@ public partial class MainWindow : Window
                     hash.AppendData(buffer, 0, size);
                     await output.WriteAsync(buffer.AsMemory(0, size), extractCancellation.Token);
                     done += size;
-                    // Extraction fills 0–3% of the bar; 1077022 of 2154044 bytes gives 1.5.
+                    // Extraction fills 0–3% of the bar; 4864 of 9728 bytes gives 1.5.
                     Progress.Value = 3.0 * done / SetupPayloadInfo.Size;
                     DetailLabel.Text = $"Подготовка пакета · {done / 1048576} / {SetupPayloadInfo.Size / 1048576} МБ";
                 }
