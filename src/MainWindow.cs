@@ -178,9 +178,8 @@ public partial class MainWindow : Window
                 using var hash = IncrementalHash.CreateHash(HashAlgorithmName.SHA256);
                 while (true)
                 {
-                    int cc = await source.ReadAsync(buffer, extractCancellation.Token);
-                    int size;
-                    if ((size = cc) <= 0) break;
+                    int size = await source.ReadAsync(buffer, extractCancellation.Token);
+                    if (size <= 0) break;
                     hash.AppendData(buffer, 0, size);
                     await output.WriteAsync(buffer.AsMemory(0, size), extractCancellation.Token);
                     done += size;

@@ -45,9 +45,8 @@ public static class SetupDownload
         long done = 0;
         while (true)
         {
-            int cc = await source.ReadAsync(buffer, ct);
-            int read;
-            if ((read = cc) <= 0) break;
+            int read = await source.ReadAsync(buffer, ct);
+            if (read <= 0) break;
             hash?.AppendData(buffer, 0, read);
             await output.WriteAsync(buffer.AsMemory(0, read), ct);
             done += read;
