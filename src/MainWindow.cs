@@ -199,30 +199,28 @@ public partial class MainWindow : Window
             extractCancellation.Token.ThrowIfCancellationRequested();
             var launcher = Path.Combine(work, "RALNETEC Online.exe");
             var adjacent = Path.Combine(AppContext.BaseDirectory, "RALNETEC Online.exe");
+            StageLabel.Text = "Загрузка лаунчера…";
+            Progress.IsIndeterminate = false;
+            // A matching launcher beside the setup is copied instead of downloaded.
+            if (await SetupDownload.MatchesAsync(adjacent, SetupPayloadInfo.LauncherSize,
+                    SetupPayloadInfo.LauncherSha256, extractCancellation.Token))
             {
-                StageLabel.Text = "Загрузка лаунчера…";
-                Progress.IsIndeterminate = false;
-                // A matching launcher beside the setup is copied instead of downloaded.
-                if (await SetupDownload.MatchesAsync(adjacent, SetupPayloadInfo.LauncherSize,
-                        SetupPayloadInfo.LauncherSha256, extractCancellation.Token))
-                {
-                    File.Copy(adjacent, launcher);
-                }
-                else
-                {
-                    await SetupDownload.FetchAsync(new Uri(SetupPayloadInfo.LauncherUrl), launcher,
-                        SetupPayloadInfo.LauncherSize,
-                        SetupPayloadInfo.LauncherSha256,
-                        new Progress<SetupTransfer>(p =>
-                        {
-                            // The launcher download fills 5–70%; half of it gives 37.5. Math.Max
-                            // keeps the bar from moving backwards.
-                            Progress.Value = Math.Max(Progress.Value,
-                                5 + 65.0 * p.Bytes / SetupPayloadInfo.LauncherSize);
-                            DetailLabel.Text = $"{p.Bytes / 1048576} / {SetupPayloadInfo.LauncherSize / 1048576} МБ";
-                        }),
-                        extractCancellation.Token);
-                }
+                File.Copy(adjacent, launcher);
+            }
+            else
+            {
+                await SetupDownload.FetchAsync(new Uri(SetupPayloadInfo.LauncherUrl), launcher,
+                    SetupPayloadInfo.LauncherSize,
+                    SetupPayloadInfo.LauncherSha256,
+                    new Progress<SetupTransfer>(p =>
+                    {
+                        // The launcher download fills 5–70%; half of it gives 37.5. Math.Max
+                        // keeps the bar from moving backwards.
+                        Progress.Value = Math.Max(Progress.Value,
+                            5 + 65.0 * p.Bytes / SetupPayloadInfo.LauncherSize);
+                        DetailLabel.Text = $"{p.Bytes / 1048576} / {SetupPayloadInfo.LauncherSize / 1048576} МБ";
+                    }),
+                    extractCancellation.Token);
             }
 
             var code = await RunBackend(payload, destination, launcher, null);
